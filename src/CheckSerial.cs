@@ -66,7 +66,7 @@ namespace CheckThis
                 string numberB = stringIn.Substring(9, 6);
                 string numberC = stringIn.Substring(15, 6);
 
-                int tCode = Convert.ToInt32(ConvertCode(code));
+                int tCode = ConvertCode(code);
                 int tNumberA = GetNumberFrom6DigitStr(numberA);
                 int tNumberB = GetNumberFrom6DigitStr(numberB);
                 int tNumberC = GetNumberFrom6DigitStr(numberC);
@@ -147,7 +147,7 @@ namespace CheckThis
                 mask = mask << 1;
             }
 
-            return Convert.ToInt32(thisNumber % 4);
+            return thisNumber % 4;
         }
 
         private static int transform(int theNumber, int theTransformer)
@@ -168,17 +168,17 @@ namespace CheckThis
                         transformedNum = theNumber;
                         break;
                     case 1:
-                        transformedNum = Convert.ToInt32(~theNumber);
+                        transformedNum = ~theNumber;
                         break;
                     case 2:
                         transformedNum = theTransformer;
                         break;
                     case 3:
-                        transformedNum = Convert.ToInt32(~theTransformer);
+                        transformedNum = ~theTransformer;
                         break;
                 }
 
-                int bit = Convert.ToInt32(currentBit & transformedNum);
+                int bit = currentBit & transformedNum;
                 thisNumber = thisNumber | bit;
 
                 iterator++;
