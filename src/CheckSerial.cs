@@ -217,11 +217,9 @@ namespace CheckThis
         /// </summary>
         private static int ConvertCode(string code)
         {
-            string pCode = code.ToString();
-
-            int stringValA = Convert.ToInt32(pCode[0]);
-            int stringValB = Convert.ToInt32(pCode[1]);
-            int stringValC = Convert.ToInt32(pCode[2]);
+            int stringValA = Convert.ToInt32(code[0]);
+            int stringValB = Convert.ToInt32(code[1]);
+            int stringValC = Convert.ToInt32(code[2]);
 
             int stringVals = (stringValA) ^ (stringValB << 4) ^ (stringValC << 8);
 
